@@ -95,7 +95,7 @@ namespace GeoSearch.Properties {
         }
         
         /// <summary>
-        ///   合計 に類似した文字列を検索します。
+        ///   合計：{0} に類似した文字列を検索します。
         /// </summary>
         public static string L_TOTAL {
             get {
@@ -113,7 +113,7 @@ namespace GeoSearch.Properties {
         }
         
         /// <summary>
-        ///   合計：0 に類似した文字列を検索します。
+        ///   {0}  合計：{1} に類似した文字列を検索します。
         /// </summary>
         public static string M_TOTAL {
             get {
@@ -176,7 +176,7 @@ namespace GeoSearch.Properties {
         }
         
         /// <summary>
-        ///   cache 再同期 に類似した文字列を検索します。
+        ///   都道府県、市区町村、町丁目のいずれかを入力してください に類似した文字列を検索します。
         /// </summary>
         public static string W_SEARCH {
             get {
