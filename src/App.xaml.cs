@@ -77,6 +77,8 @@ namespace GeoSearch
             }
 
             GeoSearch.Properties.Settings.Default.LoadSetting();
+            if (!string.IsNullOrEmpty(GeoSearch.Properties.Settings.Default.ApiUrl))
+                geoData.ApiUrl = GeoSearch.Properties.Settings.Default.ApiUrl;
 
             MainWindow win = new MainWindow();
             win.Show();

@@ -44,6 +44,11 @@ namespace GeoSearch
     }
     public List<Local> vIndex { get; private set; } = new List<Local>();
 
+    /// <summary>
+    /// Base address of the online address API; the ApiUrl setting can point it at another server.
+    /// </summary>
+    public string ApiUrl { get; set; } = "https://geolonia.github.io/japanese-addresses/api";
+
     public class DataItem
     {
       public string key;
@@ -172,7 +177,7 @@ namespace GeoSearch
     /// </summary>
     public async Task<bool> GetIndexList()
     {
-      var data = await GetHtml("https://geolonia.github.io/japanese-addresses/api/ja.json");
+      var data = await GetHtml($"{ApiUrl}/ja.json");
       try
       {
         var dc = new char[] { ',' };
@@ -218,7 +223,7 @@ namespace GeoSearch
     {
       string e_1 = HttpUtility.UrlEncode(area, Encoding.UTF8);
       string e_2 = HttpUtility.UrlEncode(city, Encoding.UTF8);
-      string url = $"https://geolonia.github.io/japanese-addresses/api/ja/{e_1}/{e_2}.json";
+      string url = $"{ApiUrl}/ja/{e_1}/{e_2}.json";
       var txt = await GetHtml(url);
       var l = new List<Data>();
       try

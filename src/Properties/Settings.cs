@@ -57,6 +57,10 @@ namespace GeoSearch.Properties
     /// Towns
     /// </summary>
     public string Towns { get; set; } = string.Empty;
+    /// <summary>
+    /// ApiUrl: the address API's base address; empty keeps Geolonia's own
+    /// </summary>
+    public string ApiUrl { get; set; } = string.Empty;
 
     //--------------------------------------------------
     //  ファイル最終更新時間
@@ -114,6 +118,8 @@ namespace GeoSearch.Properties
           writer.WriteElementString("Town", Town);
           //      <Towns>
           writer.WriteElementString("Towns", Towns);       
+          //      <ApiUrl>
+          writer.WriteElementString("ApiUrl", ApiUrl);
           //----- End of Xml -----
           writer.WriteEndElement();        
         }
@@ -189,6 +195,8 @@ namespace GeoSearch.Properties
               Town = Libs.CheckValue(reader.ReadString(), Town); break;
             case "Towns":
               Towns = Libs.CheckValue(reader.ReadString(), Towns); break;
+            case "ApiUrl":
+              ApiUrl = Libs.CheckValue(reader.ReadString(), ApiUrl); break;
           }
         }
       }
