@@ -8,9 +8,9 @@ namespace GeoSearch.Tests
   using System.Threading.Tasks;
   using Xunit;
 
-  public class GeoloniaTests : IDisposable
+  public class GeoloniaLoadTests
   {
-    static readonly string CsvPath = Path.Combine(AppContext.BaseDirectory, "Geolonia.csv");
+    internal static readonly string CsvPath = Path.Combine(AppContext.BaseDirectory, "Geolonia.csv");
 
     /// <summary>
     /// The column indexes are static and outlive a load, so the missing-column case runs before
@@ -41,17 +41,23 @@ namespace GeoSearch.Tests
       Assert.StartsWith("項目数が不足しています", msg);
       Assert.Single(geo.vList);
     }
+  }
 
+  /// <summary>
+  /// The online search, against the stand-in API serving the shipped Geolonia.csv.
+  /// </summary>
+  public class GeoloniaApiTests : IDisposable
+  {
     readonly HttpListener _Server;
     readonly Geolonia _Geo = new Geolonia();
 
-    public GeoloniaTests()
+    public GeoloniaApiTests()
     {
       var free = new TcpListener(IPAddress.Loopback, 0);
       free.Start();
       int port = ((IPEndPoint)free.LocalEndpoint).Port;
       free.Stop();
-      _Server = GeoloniaApi.Server.Start(CsvPath, $"http://127.0.0.1:{port}/api/");
+      _Server = GeoloniaApi.Server.Start(GeoloniaLoadTests.CsvPath, $"http://127.0.0.1:{port}/api/");
       _Geo.ApiUrl = $"http://127.0.0.1:{port}/api";
     }
 
