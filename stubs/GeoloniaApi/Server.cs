@@ -39,7 +39,7 @@ namespace GeoloniaApi
     public static HttpListener Start(string csvPath, string prefix)
     {
       var cities = Load(csvPath);
-      var index = cities.ToDictionary(p => p.Key, p => p.Value.Keys);
+      var index = new OrderedDictionary<string, IEnumerable<string>>(cities.Select(p => KeyValuePair.Create(p.Key, p.Value.Keys.AsEnumerable())));
       string root = new Uri(prefix).AbsolutePath;
 
       var listener = new HttpListener();
