@@ -4,6 +4,7 @@ namespace GeoSearch
   using ControlLibrary;
   using System;
   using System.Collections.Generic;
+  using System.Globalization;
   using System.IO;
   using System.Text;
   using System.Threading.Tasks;
@@ -127,9 +128,9 @@ namespace GeoSearch
             ino = 0;
           //四季の小丁目などは小字・通称名に数字が入るため、項目を付加する
           var tx = $"{l[vData[3].idx].Trim(sp)}{l[vData[4].idx].Trim(sp)}";
-          if (!double.TryParse(l[vData[5].idx].Trim(sp), out double latitude))
+          if (!double.TryParse(l[vData[5].idx].Trim(sp), NumberStyles.Float, CultureInfo.InvariantCulture, out double latitude))
             latitude = 0;
-          if (!double.TryParse(l[vData[6].idx].Trim(sp), out double longitude))
+          if (!double.TryParse(l[vData[6].idx].Trim(sp), NumberStyles.Float, CultureInfo.InvariantCulture, out double longitude))
             longitude = 0;
           vList.Add(new Data()
           {

@@ -402,8 +402,8 @@ namespace GeoSearch
 			{
 				Geolonia.Data item = data as Geolonia.Data;
 				// The map is opened at zoom level 18 with a marker at the point. The coordinates
-				// are formatted with the current culture.
-				string dest = $"https://maps.google.com/maps?t=m&hl=ja&z=18&ll={item.latitude},{item.longitude}&q={item.latitude},{item.longitude}";
+				// are written with a decimal point whatever the culture.
+				string dest = FormattableString.Invariant($"https://maps.google.com/maps?t=m&hl=ja&z=18&ll={item.latitude},{item.longitude}&q={item.latitude},{item.longitude}");
 				Win32API.Execute(Handle, "open", dest, null, null, Win32API.ShowCommands.SW_SHOW);
 			}
 		}
@@ -416,7 +416,7 @@ namespace GeoSearch
 			foreach (object data in listView.SelectedItems)
 			{
 				Geolonia.Data item = data as Geolonia.Data;
-				cpyString += $"{item.Area},{item.City},{item.Town},{item.latitude},{item.longitude}\n";
+				cpyString += FormattableString.Invariant($"{item.Area},{item.City},{item.Town},{item.latitude},{item.longitude}\n");
 			}
 			Clipboard.SetDataObject(cpyString);
 		}
@@ -552,8 +552,8 @@ namespace GeoSearch
 					break;
 				case 1:
 					var item = listView.SelectedItem as Geolonia.Data;
-					textLat.Text = string.Format("{0:f6}", item.latitude);
-					textLon.Text = string.Format("{0:f6}", item.longitude);
+					textLat.Text = string.Format(CultureInfo.InvariantCulture, "{0:f6}", item.latitude);
+					textLon.Text = string.Format(CultureInfo.InvariantCulture, "{0:f6}", item.longitude);
 					btnMap.IsEnabled = true;
 					break;
 				default:

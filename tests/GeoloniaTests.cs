@@ -1,6 +1,7 @@
 namespace GeoSearch.Tests
 {
   using System;
+  using System.Globalization;
   using System.IO;
   using System.Linq;
   using System.Net;
@@ -25,6 +26,9 @@ namespace GeoSearch.Tests
       Assert.False(new Geolonia().LoadGeolonia(noLatitude, out string msg));
       Assert.Equal("項目：緯度が見つかりません", msg);
 
+      // The file's decimal points hold in a culture that writes decimal commas.
+      var culture = CultureInfo.CurrentCulture;
+      CultureInfo.CurrentCulture = new CultureInfo("de-DE");
       var geo = new Geolonia();
       Assert.True(geo.LoadGeolonia(CsvPath, out msg));
       Assert.Equal(string.Empty, msg);
@@ -32,6 +36,7 @@ namespace GeoSearch.Tests
       var row = geo.vList.Single(n => n.Town == "南一条西四丁目");
       Assert.Equal((1, "北海道", "札幌市中央区", 43.058817, 141.350963),
         (row.No, row.Area, row.City, row.latitude, row.longitude));
+      CultureInfo.CurrentCulture = culture;
 
       var shortRow = Path.GetTempFileName();
       var rows = File.ReadLines(CsvPath).Take(3).ToList();
