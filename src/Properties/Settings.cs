@@ -140,6 +140,8 @@ namespace GeoSearch.Properties
       var pathFileName = Path.Combine(App.WorkPath, _strFileName);
       try
       {
+        // Taken before reading, so a file that fails to load is still overwritten by the next save.
+        SettingTime = System.IO.File.GetLastWriteTime(pathFileName);
         using (XmlReader reader = XmlReader.Create(pathFileName))
         {
           while (reader.Read())
@@ -148,7 +150,6 @@ namespace GeoSearch.Properties
               GetSettings(reader);
           }
         }
-        SettingTime = System.IO.File.GetLastWriteTime(pathFileName);
       }
       catch
       {
