@@ -241,9 +241,8 @@ namespace GeoSearch.Properties
 
         //---------- 列幅の情報を残す ----------
         var idx = data.IndexOf("Colum:");
-        if (idx < 0)
-          return string.Empty;
-        ColumInfo = data.Substring(idx);
+        if (0 <= idx)
+          ColumInfo = data.Substring(idx);
         return wp.ToCsvString();
       }
       catch
