@@ -213,7 +213,8 @@ namespace GeoSearch
       {
         return false;
       }
-      return true;
+      // A failed download gives empty text, which adds nothing to the index.
+      return 0 < vIndex.Count;
     }
 
     /// <summary>
