@@ -121,6 +121,13 @@ namespace GeoSearch
 			Closing += (s, e) =>
 			{
 				Properties.Settings.Default.MainWindow = Win32API.GetWindowPosition(this, "");
+				// Until the index has loaded, the boxes and columns are not filled yet, so only the
+				// window position is saved and the rest keeps its saved values.
+				if (null == _vColmn)
+				{
+					Properties.Settings.Default.SaveSetting();
+					return;
+				}
 
 				string area = textArea.Text;
 				string city = textCity.Text;
