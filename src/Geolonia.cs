@@ -223,9 +223,9 @@ namespace GeoSearch
     /// </summary>
     public async Task<List<Data>> SearchData(string area, string city)
     {
-      string e_1 = HttpUtility.UrlEncode(area, Encoding.UTF8);
-      string e_2 = HttpUtility.UrlEncode(city, Encoding.UTF8);
-      string url = $"{ApiUrl}/ja/{e_1}/{e_2}.json";
+      string encodedArea = HttpUtility.UrlEncode(area, Encoding.UTF8);
+      string encodedCity = HttpUtility.UrlEncode(city, Encoding.UTF8);
+      string url = $"{ApiUrl}/ja/{encodedArea}/{encodedCity}.json";
       var txt = await GetHtml(url);
       var l = new List<Data>();
       try
