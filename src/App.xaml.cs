@@ -34,7 +34,7 @@ namespace GeoSearch
         {
             // Set before base.OnStartup so the DPI mode applies before any window is created; a
             // process can set it only once.
-            Win32API.SetProcessDpiAwarenessContext((Int32)(Win32API.DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2));
+            Win32API.SetProcessDpiAwarenessContext(Win32API.DPI_AWARENESS_CONTEXT_PER_MONITOR_AWARE_V2);
             base.OnStartup(e);
 
             // 作業フォルダを取得しておく
@@ -102,7 +102,7 @@ namespace GeoSearch
             VerInfo.IconImage = new BitmapImage(new Uri("pack://application:,,,/Resources/GeoSearch.ico"));
             AboutDialog dlg = new AboutDialog(VerInfo);
             // No extra stream is passed to the dialog.
-            dlg.Show3(hwnd, (Stream)null);
+            dlg.Show3(hwnd, null);
         }
     }
 }

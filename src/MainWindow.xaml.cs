@@ -25,7 +25,7 @@ namespace GeoSearch
 			// Anything else throws.
 			if(targetType != typeof(string) || !(value is string) || null == value)
 				throw new InvalidOperationException("Only supports converting between strings.");
-			return (string)value;
+			return value;
 		}
 		public object ConvertBack
 			(object value, Type targetType, object parameter, CultureInfo culture)
@@ -43,8 +43,7 @@ namespace GeoSearch
 			// other than a double throws.
 			if (targetType != typeof(string) || !(value is double) || null == value)
 				throw new InvalidOperationException("Only supports converting between strings.");
-			double lat = (double)value;
-			return $"{lat:f6}";
+			return $"{value:f6}";
 		}
 		public object ConvertBack
 			(object value, Type targetType, object parameter, CultureInfo culture)
@@ -60,8 +59,7 @@ namespace GeoSearch
 		{
 			if (targetType != typeof(string) || !(value is double) || null == value)
 				throw new InvalidOperationException("Only supports converting between strings.");
-			double lon = (double)value;
-			return $"{lon:f6}";
+			return $"{value:f6}";
 		}
 		public object ConvertBack
 			(object value, Type targetType, object parameter, CultureInfo culture)
@@ -372,7 +370,7 @@ namespace GeoSearch
 			{
 				GridViewColumnHeader hd = col2.Header as GridViewColumnHeader;
 				string tag = hd.Tag as string;
-				if (name == (string)tag)
+				if (name == tag)
 				{
 					head = hd;
 					break;
