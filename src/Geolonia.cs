@@ -200,7 +200,7 @@ namespace GeoSearch
           if (!Libs.GetText(out string ll, data.Substring(n), "[", "]"))
             break;
           foreach (var l in ll.Split(dc))
-            item.city.Add((l.Trim(sp)));
+            item.city.Add(l.Trim(sp));
 
 
           vIndex.Add(item);

@@ -127,21 +127,16 @@ namespace GeoSearch
 					return;
 				}
 
-				string area = textArea.Text;
-				string city = textCity.Text;
-				string town = textTown.Text;
-
-				Properties.Settings.Default.Area = area;
-				Properties.Settings.Default.City = city;
-				Properties.Settings.Default.Town = town;
+				Properties.Settings.Default.Area = textArea.Text;
+				Properties.Settings.Default.City = textCity.Text;
+				Properties.Settings.Default.Town = textTown.Text;
 
 				// Each town is written with a trailing comma, for example "A,B,". The loader skips
 				// the empty entry at the end.
 				string towns = string.Empty;
 				foreach(object item in textTown.Items)
 				{
-					string text = item as string;
-					towns += (text + ",");
+					towns += item + ",";
 				}
 				Properties.Settings.Default.Towns = towns;
 				SaveColumn();

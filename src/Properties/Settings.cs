@@ -222,8 +222,7 @@ namespace GeoSearch.Properties
       try
       {
         //---------- WindowPlacementに変換 ----------
-        WINDOWPLACEMENT wp;
-        wp = new WINDOWPLACEMENT();
+        var wp = new WINDOWPLACEMENT();
         wp.Init(0);
         wp.flags = 0;
         wp.showCmd = 1;
